@@ -1,0 +1,11 @@
+namespace UsdDataConverter.Enums
+{
+    /// <summary>
+    /// Distinguishes lights fixed in the scene from lights tied to the viewport camera.
+    /// </summary>
+    public enum DistatnLightType
+    {
+        StaticLight,
+        CameraLight,
+    }
+}

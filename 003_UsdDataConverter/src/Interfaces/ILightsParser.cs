@@ -1,0 +1,13 @@
+using UsdDataConverter.Models.InventorData;
+using UsdDataConverter.Models.ParseParameters;
+
+namespace UsdDataConverter.Interfaces
+{
+    public interface ILightsParser
+    {
+        /// <summary>
+        /// Parses the lights selected by the given parameters.
+        /// </summary>
+        InventorLights Parse(LightsParseParams parameters);
+    }
+}

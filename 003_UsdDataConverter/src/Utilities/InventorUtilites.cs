@@ -1,0 +1,45 @@
+using System;
+using Inventor;
+using UsdDataConverter.Enums;
+
+namespace UsdDataConverter.Utilities
+{
+    internal static class InventorUtilites
+    {
+        public static Vector GetCameraDirection(Camera camera)
+        {
+            var eye = camera.Eye;
+            var target = camera.Target;
+            // The copy of the up vector only supplies a Vector object; all three components are
+            // overwritten with target minus eye.
+            var updVec = camera.UpVector.AsVector().Copy();
+
+            updVec.X = target.X - eye.X;
+            updVec.Y = target.Y - eye.Y;
+            updVec.Z = target.Z - eye.Z;
+
+            // Result is a unit vector pointing from the eye to the target, e.g. eye (0,0,10),
+            // target (0,0,0) gives (0,0,-1).
+            updVec.Normalize();
+            return updVec;
+        }
+
+        /// <summary>
+        /// Camera-space and object-space lights both map to CameraLight; any other light type
+        /// throws.
+        /// </summary>
+        public static DistatnLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
+        {
+            switch (inventorLight)
+            {
+                case LightTypeEnum.kCameraSpaceLight:
+                case LightTypeEnum.kObjectSpaceLight:
+                    return DistatnLightType.CameraLight;
+                case LightTypeEnum.kGroundPlaneSpaceLight:
+                    return DistatnLightType.StaticLight;
+                default:
+                    throw new ArgumentOutOfRangeException("Unsapported Inventor light");
+            }
+        }
+    }
+}
