@@ -5,6 +5,7 @@ using Inventor;
 using UsdDataConverter.Models;
 using UsdDataConverter.Models.InventorData;
 using InventorDataParser.Utilities;
+using UsdDataConverter.Utilities;
 
 namespace InventorDataParser.Models
 {
@@ -159,13 +160,13 @@ namespace InventorDataParser.Models
                     dynamic prottypeId = InventorAssemblyIdentifier.Create(component.Definition.Document);
                     dynamic prototypeRelativeUsdPath = _pathFinder.AssemblyRelativePath(assemblyHeader.Identifier, prottypeId);
                     var prototype = new InventorPrototype(
-                        NameUtilities.GetClearNameToUsd(component.Name),
+                        NameUtilites.GetClearNameToUsd(component.Name),
                         ((AssemblyDocument)component.Definition.Document).FullFileName,
                         ((AssemblyDocument)component.Definition.Document).InternalName,
                         prototypeRelativeUsdPath,
                         matrixtData);
                     // Add throws if two occurrence names become the same after cleaning.
-                    prototypes.Add(NameUtilities.GetClearNameToUsd(component.Name), prototype);
+                    prototypes.Add(NameUtilites.GetClearNameToUsd(component.Name), prototype);
                 }
             }
             return prototypes;

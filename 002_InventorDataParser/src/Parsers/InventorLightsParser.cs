@@ -53,7 +53,7 @@ namespace InventorDataParser.Parsers
 							distantLights.Add(distantLight);
 						}
 					}
-					catch (COMException ex) {
+					catch (Exception ex) {
 						Logger.Error(ex, "Problem to process Inventor's camera or static lights");
 					}
 				}
@@ -87,9 +87,9 @@ namespace InventorDataParser.Parsers
 					z: light.Direction.Z),
 				angle: (float)(MAX_ANGLE * ambience),
 				intensity: (float)(light.Intensity * brightness * FROM_PERCENT),
-				red: (float)(lightColor.Red / 255.0),
-				green: (float)(lightColor.Green / 255.0),
-				blue: (float)(lightColor.Blue / 255.0));
+				colorRed: (float)(lightColor.Red / 255.0),
+				colorGreen: (float)(lightColor.Green / 255.0),
+				colorBlue: (float)(lightColor.Blue / 255.0));
 		}
 
 		private static EnvironmentLight ExtractEnvironmentLight(LightingStyle lightingStyle, bool isHdrImageUsed)

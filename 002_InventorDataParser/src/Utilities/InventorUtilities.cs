@@ -73,8 +73,8 @@ namespace InventorDataParser.Utilities
 		{
 			return lightType switch
 			{
-				DistatnLightType.STATIC_LIGHT => parameters.UseStaticLights,
-				DistatnLightType.CAMERA_LIGHT => parameters.UseCameraLights,
+				DistatnLightType.StaticLight => parameters.UseStaticLights,
+				DistatnLightType.CameraLight => parameters.UseCameraLights,
 				_ => throw new ArgumentOutOfRangeException("Unsupported lighting type")
 			};
 		}
@@ -91,9 +91,9 @@ namespace InventorDataParser.Utilities
 			// lights count as static.
 			return inventorLight switch
 			{
-				LightTypeEnum.kViewSpaceLight => DistatnLightType.CAMERA_LIGHT,
-				LightTypeEnum.kModelSpaceLight => DistatnLightType.CAMERA_LIGHT,
-				LightTypeEnum.kGroundPlaneSpaceLight => DistatnLightType.STATIC_LIGHT,
+				LightTypeEnum.kViewSpaceLight => DistatnLightType.CameraLight,
+				LightTypeEnum.kModelSpaceLight => DistatnLightType.CameraLight,
+				LightTypeEnum.kGroundPlaneSpaceLight => DistatnLightType.StaticLight,
 				_ => throw new ArgumentOutOfRangeException("Unsapported Inventor light")
 			};
 		}

@@ -9,11 +9,11 @@ namespace UsdDataConverter.Models
     {
         #region constructor
 
-        public Point3d(double ax, double ay, double az)
+        public Point3d(double x, double y, double z)
         {
-            X = ax;
-            Y = ay;
-            Z = az;
+            X = x;
+            Y = y;
+            Z = z;
         }
 
         #endregion

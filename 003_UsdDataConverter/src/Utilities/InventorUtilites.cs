@@ -32,8 +32,8 @@ namespace UsdDataConverter.Utilities
         {
             switch (inventorLight)
             {
-                case LightTypeEnum.kCameraSpaceLight:
-                case LightTypeEnum.kObjectSpaceLight:
+                case LightTypeEnum.kViewSpaceLight:
+                case LightTypeEnum.kModelSpaceLight:
                     return DistatnLightType.CameraLight;
                 case LightTypeEnum.kGroundPlaneSpaceLight:
                     return DistatnLightType.StaticLight;

@@ -5,8 +5,6 @@ using UsdDataConverter.Interfaces;
 using UsdDataConverter.Models.InventorData;
 using UsdDataConverter.Models.IPC;
 using UsdDataConverter.Models.UsdModels;
-using UsdDataConverter.Utilities.IPC;
-using UsdDataConverter.Utilities.Messages;
 
 namespace UsdDataConverter.Models.SceneSections
 {

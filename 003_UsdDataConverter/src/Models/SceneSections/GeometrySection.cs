@@ -9,7 +9,6 @@ using UsdDataConverter.Utilities;
 using Inventor;
 using pxr;
 using System.IO;
-using UsdDataConverter.Utilities.Messages;
 
 namespace UsdDataConverter.Models.SceneSections
 {

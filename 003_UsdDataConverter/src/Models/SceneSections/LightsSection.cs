@@ -4,7 +4,6 @@ using UsdDataConverter.Enums;
 using UsdDataConverter.Interfaces;
 using UsdDataConverter.Models.ParseParameters;
 using UsdDataConverter.Models.UsdModels;
-using UsdDataConverter.Utilities.Messages;
 using pxr;
 using UsdDataConverter.Models.InventorData;
 
