@@ -106,6 +106,9 @@ namespace RadeonProRender
         // Save the variable for accessing to the Inventor application.
         m_inventorApplication = addInSiteObject.Application;
 
+        // Load NLog.config from the plugin folder and write the session header.
+        LogHelper.GetInstance( m_inventorApplication.SoftwareVersion.DisplayVersion ).UpdateConfiguration();
+
         // Get the GUID from the assembly definition. We need this because controls on the ribbon, it's work tab need a
         // reference to the CommandManager. Since this is an addin, we need to
         // identify our client id.
@@ -264,8 +267,10 @@ namespace RadeonProRender
         }
       }
 
-      // Releases the COM reference to Inventor so the host process can exit cleanly.
-      Marshal.ReleaseComObject( m_inventorApplication );
+      // Releases the COM reference to Inventor so the host process can exit cleanly. Without COM
+      // (Mono) the application is a plain object and has no reference to release.
+      if( Marshal.IsComObject( m_inventorApplication ) )
+        Marshal.ReleaseComObject( m_inventorApplication );
       m_inventorApplication = null;
 
       // Flushes and closes NLog targets before the add-in unloads.

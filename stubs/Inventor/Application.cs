@@ -49,6 +49,8 @@ namespace Inventor
     {
         internal SoftwareVersion(int major) { Major = major; }
         public int Major { get; }
+        /// <summary>The release year, as Inventor shows it (major version 27 is 2023).</summary>
+        public string DisplayVersion => (Major + 1996).ToString();
     }
 
     public class Documents

@@ -28,8 +28,16 @@ namespace RadeonProRender.Utilities
 
       public static IPictureDisp Convert( System.Drawing.Image image )
       {
-        // Returns the picture the way Inventor button definitions expect their icons.
-        return ( IPictureDisp )GetIPictureDispFromPicture( image );
+        // Returns the picture the way Inventor button definitions expect their icons. Mono has no
+        // COM/ActiveX support: there the buttons are made without icons.
+        try
+        {
+          return ( IPictureDisp )GetIPictureDispFromPicture( image );
+        }
+        catch( NotImplementedException )
+        {
+          return null;
+        }
       }
     }
 

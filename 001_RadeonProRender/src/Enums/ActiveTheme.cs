@@ -1,0 +1,11 @@
+namespace RadeonProRender.Enums
+{
+  /// <summary>
+  /// Inventor's colour theme, which picks the button icons.
+  /// </summary>
+  internal enum ActiveTheme
+  {
+    Dark,
+    Light
+  }
+}
