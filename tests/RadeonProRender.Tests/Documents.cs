@@ -4,7 +4,7 @@ using Inventor;
 
 namespace RadeonProRender.Tests
 {
-    /// <summary>Opens the sample and test documents in a new Inventor stand-in.</summary>
+    /// <summary>Opens the sample and test documents in a new Inventor stand-in, in express mode.</summary>
     internal static class Documents
     {
         public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
@@ -13,7 +13,9 @@ namespace RadeonProRender.Tests
         {
             var application = new Application(majorVersion);
             application.FileLocations.FileLocationsFile = Path.Combine(Folder, "Samples", "Samples.ipj");
-            return (AssemblyDocument)application.Documents.Open(Path.Combine(Folder, relativePath));
+            var options = application.TransientObjects.CreateNameValueMap();
+            options.Add("ExpressModeBehavior", "OpenExpress");
+            return (AssemblyDocument)application.Documents.OpenWithOptions(Path.Combine(Folder, relativePath), options);
         }
     }
 }

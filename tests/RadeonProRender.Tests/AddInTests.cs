@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Inventor;
+using RadeonProRender.Models.Actions;
+using RadeonProRender.Models.Settings;
+using RadeonProRender.Utilities;
+using RadeonProRender.ViewModels;
+using Xunit;
+
+namespace RadeonProRender.Tests
+{
+    public class AddInTests
+    {
+        private static string[] Panels(UserInterfaceManager userInterface) => userInterface.Ribbons
+            .SelectMany(r => r.Value.RibbonTabs.SelectMany(t => t.Value.RibbonPanels.Select(p =>
+                $"{r.Key}/{t.Key}/{p.DisplayName}: {string.Join(", ", p.CommandControls.Select(c => c.DisplayName))}")))
+            .ToArray();
+
+        [Fact]
+        public void ActivateAddsThePanelsWithTheThreeButtonsAndDeactivateDeletesThem()
+        {
+            var application = new Application(27);
+            var addIn = AddIn.Activate(application);
+
+            Assert.Equal(new[]
+            {
+                "Part/id_TabTools/Radeon® ProRender: View USD, .usd, Settings",
+                "Assembly/id_TabTools/Radeon® ProRender: View USD, .usd, Settings"
+            }, Panels(application.UserInterfaceManager));
+            Assert.Contains("Inventor version: 2023", File.ReadAllText(Path.Combine(AddIn.PluginFolder, "logs", "RadeonProRender.log")));
+
+            addIn.Deactivate();
+            Assert.Empty(Panels(application.UserInterfaceManager));
+        }
+
+        [Fact]
+        public void OlderReleasesGetAZeroDocPanelAndTheClassicInterfaceACommandBar()
+        {
+            var inventor2021 = new Application(25);
+            AddIn.Activate(inventor2021);
+            Assert.StartsWith("ZeroDoc/id_TabTools/Radeon® ProRender: View USD", Panels(inventor2021.UserInterfaceManager)[0]);
+
+            var classic = new Application(27);
+            classic.UserInterfaceManager.InterfaceStyle = InterfaceStyleEnum.kTraditionalInterface;
+            AddIn.Activate(classic);
+            var commandBar = Assert.Single(classic.UserInterfaceManager.CommandBars);
+            Assert.Equal(new[] { "View USD", ".usd", "Settings" }, commandBar.Controls.Select(c => c.DisplayName));
+            Assert.Empty(Panels(classic.UserInterfaceManager));
+        }
+
+        [Fact]
+        public void ExportWritesOneFilePerAssemblyAndTheMaterialX()
+        {
+            var root = Documents.Open("Samples/Robot.iam");
+            var application = (Inventor.Application)root.ActiveLightingStyle.Application;
+            AddIn.Activate(application);
+            ConvertDataSettings.Instance.UsdDataFormat = 0;
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+            Assert.True(UsdConverterAction.Export(application, root, folder));
+
+            var rootFile = File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd"));
+            Assert.Contains("prepend references = @./Arm/Arm.usd@</Assembly>", rootFile);
+            Assert.Contains("def DomeLight \"environment\"", rootFile);
+            Assert.Contains("def Xform \"p_Bolt_1\"", File.ReadAllText(Path.Combine(folder, "Robot", "Arm", "Arm.usd")));
+            Assert.Contains("<surfacematerial name=\"Steel\"", File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Steel.mtlx")));
+        }
+
+        [Fact]
+        public void ExportOfADrawingFindsNoAssembly()
+        {
+            var application = new Application(27);
+            AddIn.Activate(application);
+            var drawing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".idw");
+            File.WriteAllText(drawing, "<drawing />");
+            application.Documents.Open(drawing);
+
+            Assert.False(new UsdConverterAction().ButtonAction(application, null));
+        }
+
+        [Fact]
+        public void ViewUsdStartsTheViewerFromTheSettingsWithANewAddressEachSession()
+        {
+            File.Delete(AddIn.ViewerLog);
+            var application = (Inventor.Application)Documents.Open("Samples/Robot.iam").ActiveLightingStyle.Application;
+            AddIn.Activate(application);
+
+            AddIn.Button(application, "View USD").Execute();
+            AddIn.Button(application, "View USD").Execute();
+
+            for (var i = 0; i < 100 && (!File.Exists(AddIn.ViewerLog) || File.ReadAllLines(AddIn.ViewerLog).Length < 2); i++)
+                Thread.Sleep(100);
+            Assert.Equal(new[] { "tcp://127.0.0.1:1984", "tcp://127.0.0.1:1985" }, File.ReadAllLines(AddIn.ViewerLog).OrderBy(l => l));
+        }
+
+        [Fact]
+        public void SettingsAcceptedInTheDialogAreSavedAndReadBack()
+        {
+            var viewModel = new SettingsMenuViewModel();
+            viewModel.LightingSettings.UseHdrImage = false;
+            viewModel.DataConvertSettings.UsdDataFormat = 1;
+            viewModel.RprViewerSettings.IsRprViewerCmdShow = true;
+
+            viewModel.UpdateSettings();
+
+            Assert.False(PluginSettingsKeeper.GetValue<bool>("UseHdrImage"));
+            Assert.Equal(1, PluginSettingsKeeper.GetValue<int>("UsdDataFormat"));
+            Assert.True(PluginSettingsKeeper.GetValue<bool>("IsRprViewerCmdShow"));
+            Assert.Equal(RprViewerSettings.Instance.RprViewerPath, PluginSettingsKeeper.GetValue<string>("UsdViewerPath"));
+            Assert.Equal(-1, PluginSettingsKeeper.GetValue("NoSuchSetting", -1));
+        }
+    }
+}
