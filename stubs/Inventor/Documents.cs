@@ -39,7 +39,7 @@ namespace Inventor
                 Target = Xml.Point("camera", "target", "0 0 0"),
                 UpVector = Xml.UnitVector("camera", "up", "0 1 0"),
                 Perspective = (bool?)camera?.Attribute("perspective") ?? true,
-                PerspectiveAngle = (double?)camera?.Attribute("angle") ?? 0.7,
+                PerspectiveAngle = (double?)camera?.Attribute("angle") ?? 45,
                 ExtentsWidth = Xml.Numbers("camera", "extents", "10 10")[0],
                 ExtentsHeight = Xml.Numbers("camera", "extents", "10 10")[1],
             }, (int?)camera?.Attribute("width") ?? 800, (int?)camera?.Attribute("height") ?? 600);

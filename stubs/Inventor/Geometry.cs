@@ -66,7 +66,6 @@ namespace Inventor
         public Point Target { get; set; }
         public UnitVector UpVector { get; set; }
         public bool Perspective { get; set; }
-        /// <summary>Radians, as in Inventor.</summary>
         public double PerspectiveAngle { get; set; }
         internal double ExtentsWidth { get; set; }
         internal double ExtentsHeight { get; set; }

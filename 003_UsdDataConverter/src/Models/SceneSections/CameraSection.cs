@@ -99,13 +99,10 @@ namespace UsdDataConverter.Models.SceneSections
         {
             usdCamera.CreateProjectionAttr(new VtValue(new TfToken("perspective")));
 
-            // The near clip distance is fixed here rather than taken from the view.
-            var nearDistance = 0.01f;
-
             UsdTimeCode timeCode = new UsdTimeCode(0);
             var cameraData = usdCamera.GetCamera(timeCode);
             // FieldOfView is applied as the horizontal angle whatever the aspect ratio.
-            cameraData.SetPerspectiveFromAspectRatioAndFieldOfView(nearDistance, (float)invCamera.FieldOfView, GfCamera.FOVDirection.FOVHorizontal);
+            cameraData.SetPerspectiveFromAspectRatioAndFieldOfView(invCamera.AspectRatio, (float)invCamera.FieldOfView, GfCamera.FOVDirection.FOVHorizontal);
             usdCamera.SetFromCamera(cameraData, timeCode);
         }
 
