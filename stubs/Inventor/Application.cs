@@ -43,6 +43,29 @@ namespace Inventor
         public UserInterfaceManager UserInterfaceManager { get; } = new UserInterfaceManager();
         public TransientObjects TransientObjects { get; } = new TransientObjects();
         public TransientGeometry TransientGeometry { get; } = new TransientGeometry();
+        public ApplicationEvents ApplicationEvents { get; } = new ApplicationEvents();
+    }
+
+    public delegate void ApplicationEventsSink_OnDocumentChangeEventHandler(_Document DocumentObject, EventTimingEnum BeforeOrAfter,
+        CommandTypesEnum ReasonsForChange, NameValueMap Context, out HandlingCodeEnum HandlingCode);
+
+    public class ApplicationEvents
+    {
+        public event ApplicationEventsSink_OnDocumentChangeEventHandler OnDocumentChange;
+
+        /// <summary>Called by the host when a document changed, as Inventor reports it.</summary>
+        public void RaiseOnDocumentChange(_Document document, EventTimingEnum beforeOrAfter, CommandTypesEnum reasonsForChange) =>
+            OnDocumentChange?.Invoke(document, beforeOrAfter, reasonsForChange, new NameValueMap(), out _);
+    }
+
+    public delegate void UserInputEventsSink_OnTerminateCommandEventHandler(string CommandName, NameValueMap Context);
+
+    public class UserInputEvents
+    {
+        public event UserInputEventsSink_OnTerminateCommandEventHandler OnTerminateCommand;
+
+        /// <summary>Called by the host when a command, such as a view command, ends.</summary>
+        public void RaiseOnTerminateCommand(string commandName) => OnTerminateCommand?.Invoke(commandName, new NameValueMap());
     }
 
     public class SoftwareVersion
@@ -161,6 +184,7 @@ namespace Inventor
     {
         public CommandCategories CommandCategories { get; } = new CommandCategories();
         public ControlDefinitions ControlDefinitions { get; } = new ControlDefinitions();
+        public UserInputEvents UserInputEvents { get; } = new UserInputEvents();
     }
 
     public class CommandCategories
