@@ -78,6 +78,23 @@ namespace InventorHost
                             application.CommandManager.ControlDefinitions.OfType<ButtonDefinition>().First(b => b.DisplayName == argument).Execute();
                             Console.WriteLine("clicked " + argument);
                             break;
+                        case "edit":
+                            // Moves the first occurrence one unit along X, as a user's edit would.
+                            var assembly = (AssemblyDocument)application.ActiveDocument;
+                            var occurrence = assembly.ComponentDefinition.Occurrences.First();
+                            var matrix = occurrence.Transformation;
+                            matrix.set_Cell(1, 4, matrix.get_Cell(1, 4) + 1);
+                            occurrence.Transformation = matrix;
+                            application.ApplicationEvents.RaiseOnDocumentChange(assembly, EventTimingEnum.kAfter, CommandTypesEnum.kShapeEditCmdType);
+                            Console.WriteLine($"moved {occurrence.Name} to x = {matrix.get_Cell(1, 4)}");
+                            break;
+                        case "orbit":
+                            // Turns the camera 30 degrees about the up axis through the target, then ends the view command.
+                            var camera = application.ActiveView.Camera;
+                            Orbit(camera, Math.PI / 6);
+                            application.CommandManager.UserInputEvents.RaiseOnTerminateCommand("AppRotateCmd");
+                            Console.WriteLine($"camera eye at ({camera.Eye.X:0.###}, {camera.Eye.Y:0.###}, {camera.Eye.Z:0.###})");
+                            break;
                         case "quit":
                             addIn.Deactivate();
                             Console.WriteLine("deactivated");
@@ -114,6 +131,19 @@ namespace InventorHost
                 Console.WriteLine($"dialog '{form.Text}': {form.AcceptButton.GetType().Name} pressed");
                 form.AcceptButton.PerformClick();
             }
+        }
+
+        /// <summary>Rotates the eye about the up axis through the target (Rodrigues' formula).</summary>
+        private static void Orbit(Camera camera, double angle)
+        {
+            var up = camera.UpVector;
+            var offset = new Vector(camera.Eye.X - camera.Target.X, camera.Eye.Y - camera.Target.Y, camera.Eye.Z - camera.Target.Z);
+            var cross = up.AsVector().CrossProduct(offset);
+            var along = (up.X * offset.X + up.Y * offset.Y + up.Z * offset.Z) * (1 - Math.Cos(angle));
+            camera.Eye = new Point(
+                camera.Target.X + offset.X * Math.Cos(angle) + cross.X * Math.Sin(angle) + up.X * along,
+                camera.Target.Y + offset.Y * Math.Cos(angle) + cross.Y * Math.Sin(angle) + up.Y * along,
+                camera.Target.Z + offset.Z * Math.Cos(angle) + cross.Z * Math.Sin(angle) + up.Z * along);
         }
 
         /// <summary>The types that load here; WPF's do not under Mono.</summary>

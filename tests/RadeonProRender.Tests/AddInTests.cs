@@ -92,7 +92,10 @@ namespace RadeonProRender.Tests
 
             for (var i = 0; i < 100 && (!File.Exists(AddIn.ViewerLog) || File.ReadAllLines(AddIn.ViewerLog).Length < 2); i++)
                 Thread.Sleep(100);
-            Assert.Equal(new[] { "tcp://127.0.0.1:1984", "tcp://127.0.0.1:1985" }, File.ReadAllLines(AddIn.ViewerLog).OrderBy(l => l));
+            // Sessions count up from port 1984 in this process; other tests may have taken some.
+            var ports = File.ReadAllLines(AddIn.ViewerLog).Select(l => int.Parse(l.Substring("tcp://127.0.0.1:".Length))).OrderBy(p => p).ToArray();
+            Assert.True(ports[0] >= 1984);
+            Assert.Equal(ports[0] + 1, ports[1]);
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace RadeonProRender.Models.Actions
 {
   /// <summary>
   /// The View USD button: streams the active assembly to the USD viewer on a new address for
-  /// each session and starts the viewer with that address.
+  /// each session, starts the viewer with that address and keeps it in step while it runs.
   /// </summary>
   internal class RprViewerAction : IButtonAction
   {
@@ -26,11 +26,12 @@ namespace RadeonProRender.Models.Actions
       var sceneHandler = SceneConversion.Convert( new ConvertParameters( inventorApp, assembly, false, tcpAddress ) );
 
       var viewerSettings = RprViewerSettings.Instance;
-      Process.Start( new ProcessStartInfo( viewerSettings.RprViewerPath, tcpAddress )
+      var viewer = Process.Start( new ProcessStartInfo( viewerSettings.RprViewerPath, tcpAddress )
       {
         UseShellExecute = false,
         CreateNoWindow = !viewerSettings.IsRprViewerCmdShow
       } );
+      new ViewerSession( inventorApp, sceneHandler, viewer );
       return true;
     }
   }
