@@ -149,12 +149,12 @@ namespace Inventor
 
     public class ThemeManager
     {
-        public Theme ActiveTheme { get; set; } = new Theme("LightTheme");
+        public Theme ActiveTheme { get; } = new Theme("LightTheme");
     }
 
     public class Theme
     {
-        public Theme(string name) { Name = name; }
+        internal Theme(string name) { Name = name; }
         public string Name { get; }
     }
 
@@ -189,15 +189,13 @@ namespace Inventor
 
     public class CommandCategories
     {
-        public CommandCategory Add(string displayName, string internalName, string clientId = "") => new CommandCategory(displayName);
+        public CommandCategory Add(string displayName, string internalName, string clientId = "") => new CommandCategory();
     }
 
     public class CommandCategory
     {
-        internal CommandCategory(string displayName) { DisplayName = displayName; }
-        public string DisplayName { get; }
-        public List<ControlDefinition> Controls { get; } = new List<ControlDefinition>();
-        public void Add(ControlDefinition definition) => Controls.Add(definition);
+        private readonly List<ControlDefinition> _controls = new List<ControlDefinition>();
+        public void Add(ControlDefinition definition) => _controls.Add(definition);
     }
 
     public class ControlDefinitions : IEnumerable<ControlDefinition>
@@ -211,7 +209,7 @@ namespace Inventor
         {
             if (_definitions.Any(d => d.InternalName == internalName))
                 throw new ArgumentException($"A control definition named '{internalName}' exists already");
-            var definition = new ButtonDefinition(displayName, internalName, standardIcon, largeIcon);
+            var definition = new ButtonDefinition(displayName, internalName);
             _definitions.Add(definition);
             return definition;
         }
@@ -229,15 +227,8 @@ namespace Inventor
 
     public class ButtonDefinition : ControlDefinition
     {
-        internal ButtonDefinition(string displayName, string internalName, object standardIcon, object largeIcon)
-            : base(displayName, internalName)
-        {
-            StandardIcon = standardIcon;
-            LargeIcon = largeIcon;
-        }
+        internal ButtonDefinition(string displayName, string internalName) : base(displayName, internalName) { }
 
-        public object StandardIcon { get; }
-        public object LargeIcon { get; }
         public event ButtonDefinitionSink_OnExecuteEventHandler OnExecute;
         public void Execute() => OnExecute?.Invoke(new NameValueMap());
     }
@@ -276,7 +267,7 @@ namespace Inventor
 
         public RibbonPanel Add(string displayName, string internalName, string clientId, string targetPanelInternalName = "", bool insertBeforeTargetPanel = false)
         {
-            var panel = new RibbonPanel(displayName, internalName, p => _panels.Remove(p));
+            var panel = new RibbonPanel(displayName, p => _panels.Remove(p));
             _panels.Add(panel);
             return panel;
         }
@@ -288,15 +279,13 @@ namespace Inventor
     public class RibbonPanel
     {
         private readonly Action<RibbonPanel> _delete;
-        internal RibbonPanel(string displayName, string internalName, Action<RibbonPanel> delete)
+        internal RibbonPanel(string displayName, Action<RibbonPanel> delete)
         {
             DisplayName = displayName;
-            InternalName = internalName;
             _delete = delete;
         }
 
         public string DisplayName { get; }
-        public string InternalName { get; }
         public CommandControls CommandControls { get; } = new CommandControls();
         public void Delete() => _delete(this);
     }

@@ -145,7 +145,6 @@ namespace Inventor
             return occurrence;
         }
 
-        public int Count => _occurrences.Count;
         public IEnumerator<ComponentOccurrence> GetEnumerator() => _occurrences.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -247,7 +246,6 @@ namespace Inventor
     {
         private readonly List<OGSSceneNode> _nodes;
         internal OGSSceneNodesEnumerator(IEnumerable<OGSSceneNode> nodes) { _nodes = nodes.ToList(); }
-        public int Count => _nodes.Count;
         public IEnumerator<OGSSceneNode> GetEnumerator() => _nodes.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
