@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Inventor;
+using Microsoft.Win32;
 using RadeonProRender.Models.Actions;
 using RadeonProRender.Models.Settings;
 using RadeonProRender.Utilities;
@@ -101,6 +102,7 @@ namespace RadeonProRender.Tests
         [Fact]
         public void SettingsAcceptedInTheDialogAreSavedAndReadBack()
         {
+            AddIn.Activate(new Application(27));
             var viewModel = new SettingsMenuViewModel();
             viewModel.LightingSettings.UseHdrImage = false;
             viewModel.DataConvertSettings.UsdDataFormat = 1;
@@ -111,8 +113,16 @@ namespace RadeonProRender.Tests
             Assert.False(PluginSettingsKeeper.GetValue<bool>("UseHdrImage"));
             Assert.Equal(1, PluginSettingsKeeper.GetValue<int>("UsdDataFormat"));
             Assert.True(PluginSettingsKeeper.GetValue<bool>("IsRprViewerCmdShow"));
-            Assert.Equal(RprViewerSettings.Instance.RprViewerPath, PluginSettingsKeeper.GetValue<string>("UsdViewerPath"));
             Assert.Equal(-1, PluginSettingsKeeper.GetValue("NoSuchSetting", -1));
+
+            // A new viewer path goes into the registry too, since the registry wins on reading.
+            var recordingViewer = viewModel.RprViewerSettings.RprViewerPath;
+            viewModel.RprViewerSettings.RprViewerPath = "/opt/viewer/RPRViewer.exe";
+            viewModel.UpdateSettings();
+            Assert.Equal("/opt/viewer/RPRViewer.exe", Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\RPR\USDViewer", "UsdViewerExec", null));
+            Assert.Equal("/opt/viewer/RPRViewer.exe", PluginSettingsKeeper.GetValue<string>("UsdViewerPath"));
+            viewModel.RprViewerSettings.RprViewerPath = recordingViewer;
+            viewModel.UpdateSettings();
         }
     }
 }

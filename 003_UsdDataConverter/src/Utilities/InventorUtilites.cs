@@ -25,7 +25,7 @@ namespace UsdDataConverter.Utilities
         }
 
         /// <summary>
-        /// Camera-space and object-space lights both map to CameraLight; any other light type
+        /// View-space and model-space lights both map to CameraLight; any other light type
         /// throws.
         /// </summary>
         public static DistatnLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
