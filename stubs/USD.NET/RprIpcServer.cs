@@ -19,7 +19,6 @@ namespace pxr
 
     public class RprIpcServer
     {
-        private readonly Listener _listener;
         private readonly Dictionary<string, Layer> _layers = new Dictionary<string, Layer>();
         private readonly Dictionary<string, byte[]> _materials = new Dictionary<string, byte[]>();
         private readonly List<Stream> _viewers = new List<Stream>();
@@ -27,7 +26,6 @@ namespace pxr
 
         public RprIpcServer(Listener listener, string address, LayerFormat layerFormat)
         {
-            _listener = listener;
             var uri = new Uri(address);
             _tcpListener = new TcpListener(IPAddress.Parse(uri.Host), uri.Port);
             _tcpListener.Start();

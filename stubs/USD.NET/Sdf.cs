@@ -163,7 +163,6 @@ namespace pxr
                 case null: return "None";
                 case float f: return Number(f);
                 case double d: return Number(d);
-                case bool b: return b ? "1" : "0";
                 case string s: return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
                 case TfToken t: return Value(t.Text);
                 case IEnumerable<string> tokens: return "[" + string.Join(", ", tokens.Select(Value)) + "]";
