@@ -66,8 +66,13 @@ namespace RadeonProRender.Tests
             var rootFile = File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd"));
             Assert.Contains("prepend references = @./Arm/Arm.usd@</Assembly>", rootFile);
             Assert.Contains("def DomeLight \"environment\"", rootFile);
-            Assert.Contains("def Xform \"p_Bolt_1\"", File.ReadAllText(Path.Combine(folder, "Robot", "Arm", "Arm.usd")));
-            Assert.Contains("<surfacematerial name=\"Steel\"", File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Steel.mtlx")));
+            var armFile = File.ReadAllText(Path.Combine(folder, "Robot", "Arm", "Arm.usd"));
+            Assert.Contains("def Xform \"p_Bolt_1\"", armFile);
+            // A sub-assembly's material points back up to the root's resources.
+            Assert.Contains("@../Robot.usd_resources/MaterialLibrary/Materials/Chrome.mtlx@", armFile);
+            Assert.True(File.Exists(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Chrome.mtlx")));
+            var steel = File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Steel.mtlx"));
+            Assert.Contains("<surfacematerial name=\"Steel\"", steel);
         }
 
         [Fact]

@@ -73,9 +73,9 @@ namespace UsdDataConverter.Models.IPC
         /// <returns>Correct path</returns>
         public string GetRelativePathFromAssembly(InventorMaterialX material)
         {
-            // Example: material "Steel" with the default path gives
-            // "./MaterialLibrary/Materials/Steel.mtlx".
-            return $"./{GetRelativePathFromRoot(material)}";
+            // Starts from the material's way up to the root: "Steel" with the default path gives
+            // "./MaterialLibrary/Materials/Steel.mtlx" in the root, "../MaterialLibrary/..." one level below.
+            return $"{material.PathToRoot.TrimEnd('/')}/{GetRelativePathFromRoot(material)}";
         }
 
         /// <summary>
