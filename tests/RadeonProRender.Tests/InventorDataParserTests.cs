@@ -34,8 +34,11 @@ namespace RadeonProRender.Tests
             var meshes = parser.Parse(parser.ConstructAssembliesTree(root, root.FullFileName).Root).SolidBodies.Single().MeshesData;
 
             // The textured item is blue too, but only its texture counts; 196 is 4/255 off blue.
-            Assert.Equal(new[] { "Wood", "Blue", null }, meshes.Select(m => m.RenderStyle?.Name));
+            Assert.Equal(new[] { "Wood", "Blue", null, null }, meshes.Select(m => m.RenderStyle?.Name));
             Assert.Equal("Other", meshes[2].MaterialX.Name);
+            // Neither style nor MaterialX: the item is kept, for the material of its own colour.
+            Assert.Null(meshes[3].MaterialX);
+            Assert.Equal(90 / 255f, meshes[3].Texture.DiffuseColor[0]);
         }
 
         [Fact]

@@ -184,9 +184,10 @@ namespace InventorDataParser.Models
             string materialId = string.Empty;
             if (renderStyle == null)
             {
-                // With no extractor set, materialXRaw is null and reading its Name throws;
-                // ExtractSolidBody catches the exception and drops that mesh.
+                // With no extractor set, or none it can read, the item keeps no MaterialX and gets
+                // the material of its own colour and texture.
                 var materialXRaw = MaterialXExtractor?.Invoke(renderItem);
+                if (materialXRaw == null) return null;
                 var materialX = _materialConstructor.Construct(materialXRaw);
                 materialId = NameUtilities.ClearMaterialName(materialXRaw.Name);
 
