@@ -3,6 +3,7 @@
 // (v * M), translation in the fourth row; angles given to GfRotation are in degrees.
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace pxr
 {
@@ -168,6 +169,15 @@ namespace pxr
         {
             _m = new[] { scale, 0, 0, 0, 0, scale, 0, 0, 0, 0, scale, 0, 0, 0, 0, 1 };
             return this;
+        }
+
+        /// <summary>The matrix product; with row vectors, a point goes through a, then b.</summary>
+        public static GfMatrix4d operator *(GfMatrix4d a, GfMatrix4d b)
+        {
+            var result = new GfMatrix4d();
+            for (var i = 0; i < 16; i++)
+                result._m[i] = Enumerable.Range(0, 4).Sum(k => a._m[i / 4 * 4 + k] * b._m[k * 4 + i % 4]);
+            return result;
         }
 
         public override string ToString()

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Inventor;
 using Microsoft.Win32;
@@ -65,7 +67,10 @@ namespace RadeonProRender.Tests
 
             var rootFile = File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd"));
             Assert.Contains("prepend references = @./Arm/Arm.usd@</Assembly>", rootFile);
-            Assert.Contains("def DomeLight \"environment\"", rootFile);
+            // The dome keeps the sample's image-lighting rotation of 90 degrees with its scale of 2.
+            var domeRow = Regex.Match(rootFile, @"def DomeLight ""environment""[^}]*xformOp:transform = \( \(([^,]+), ([^,]+), 0, 0\)");
+            Assert.Equal(0, double.Parse(domeRow.Groups[1].Value, CultureInfo.InvariantCulture), 9);
+            Assert.Equal("2", domeRow.Groups[2].Value);
             var armFile = File.ReadAllText(Path.Combine(folder, "Robot", "Arm", "Arm.usd"));
             Assert.Contains("def Xform \"p_Bolt_1\"", armFile);
             // A sub-assembly's material points back up to the root's resources.

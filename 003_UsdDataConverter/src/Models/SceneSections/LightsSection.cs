@@ -113,7 +113,9 @@ namespace UsdDataConverter.Models.SceneSections
 
             var rawUsdEnvLight = UsdLuxLight.Get(weakStage, envLightPath);
 
-            var transformationMatrix = new GfMatrix4d().SetRotate(new GfRotation(GfVec3d.ZAxis(), light.ImageBasedLightingRotation)).SetScale(light.ImageBasedLightingScale);
+            // SetScale replaces the matrix, so the scale and the rotation are made apart and multiplied.
+            var transformationMatrix = new GfMatrix4d().SetScale(light.ImageBasedLightingScale) *
+                new GfMatrix4d().SetRotate(new GfRotation(GfVec3d.ZAxis(), light.ImageBasedLightingRotation));
             rawUsdEnvLight.AddTransformOp().Set(transformationMatrix);
             rawUsdEnvLight.CreateExposureAttr(new VtValue(light.Exposure));
             var shadowDensity = light.ShadowDensity;
