@@ -67,9 +67,8 @@ namespace InventorHost
                         case "":
                             break;
                         case "open":
-                            var options = application.TransientObjects.CreateNameValueMap();
-                            options.Add("ExpressModeBehavior", "OpenExpress");
-                            Console.WriteLine("opened " + application.Documents.OpenWithOptions(Path.GetFullPath(argument), options, true).FullFileName);
+                            // As File > Open does: not in express mode.
+                            Console.WriteLine("opened " + application.Documents.Open(Path.GetFullPath(argument), true).FullFileName);
                             break;
                         case "ribbon":
                             PrintRibbon(application.UserInterfaceManager);
