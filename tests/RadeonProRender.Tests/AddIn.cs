@@ -9,8 +9,8 @@ using Xunit;
 namespace RadeonProRender.Tests
 {
     /// <summary>
-    /// The add-in as Inventor loads it: APPDATA points at a plugin folder holding NLog.config, and
-    /// the registry names a viewer that records the address it was started with.
+    /// The add-in as Inventor loads it: APPDATA points at a plugin folder holding NLog.config and the
+    /// material library, and the registry names a viewer that records the address it was started with.
     /// </summary>
     internal static class AddIn
     {
@@ -23,6 +23,8 @@ namespace RadeonProRender.Tests
             System.Environment.SetEnvironmentVariable("APPDATA", AppData);
             Directory.CreateDirectory(PluginFolder);
             File.Copy(Path.Combine(Documents.Folder, "NLog.config"), Path.Combine(PluginFolder, "NLog.config"), true);
+            Directory.CreateDirectory(Path.Combine(PluginFolder, "AdskMatLib"));
+            File.Copy(Path.Combine(Documents.Folder, "AdskMatLib", "StandIn.mtlx"), Path.Combine(PluginFolder, "AdskMatLib", "StandIn.mtlx"), true);
             var viewer = Path.Combine(AppData, "viewer.sh");
             File.WriteAllText(viewer, $"#!/bin/sh\necho \"$1\" >> '{ViewerLog}'\n");
             System.Diagnostics.Process.Start("chmod", $"+x {viewer}").WaitForExit();

@@ -78,6 +78,7 @@ namespace RadeonProRender.Tests
             Assert.True(File.Exists(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Chrome.mtlx")));
             var steel = File.ReadAllText(Path.Combine(folder, "Robot", "Robot.usd_resources", "MaterialLibrary", "Materials", "Steel.mtlx"));
             Assert.Contains("<surfacematerial name=\"Steel\"", steel);
+            Assert.Contains("AdskMatLib/StandIn.mtlx\" />", steel);
         }
 
         [Fact]
