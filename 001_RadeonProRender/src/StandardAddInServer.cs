@@ -21,7 +21,7 @@ namespace RadeonProRender
   public class StandardAddInServer : ApplicationAddInServer
   {
     /// <summary>
-    /// Every ribbon panel created on first activation, kept so Deactivate can delete each one.
+    /// Every ribbon panel created on activation, kept so Deactivate can delete each one.
     /// </summary>
     private readonly List< RibbonPanel > m_addinsRibbonPanels =
       new List< RibbonPanel >();
@@ -140,9 +140,10 @@ namespace RadeonProRender
         commandCategory.Add( _usdConverterButton.ButtonDefinition );
         commandCategory.Add( _settingsButton.ButtonDefinition );
 
-        // Toolbars and ribbon panels are created only on the first load; later loads rely on the
-        // ones Inventor kept.
-        if( firstTime )
+        // The command bar is created only on the first load; later loads rely on the one Inventor
+        // kept. Ribbon panels are created on every load, since Deactivate deletes them.
+        if( firstTime || m_inventorApplication.UserInterfaceManager.InterfaceStyle !=
+            InterfaceStyleEnum.kTraditionalInterface )
         {
           UserInterfaceManager userInterfaceManager =
             m_inventorApplication.UserInterfaceManager;
@@ -258,7 +259,7 @@ namespace RadeonProRender
       UserInterfaceEventsSink_OnResetEnvironmentsEventDelegate = null;
       m_userInterfaceEvents = null;
 
-      // Empty when the traditional interface was used or when this was not the first activation.
+      // Empty when the traditional interface was used.
       if( m_addinsRibbonPanels.Count != 0 )
       {
         foreach( RibbonPanel ribbon in m_addinsRibbonPanels )

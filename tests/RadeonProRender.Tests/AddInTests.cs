@@ -37,6 +37,11 @@ namespace RadeonProRender.Tests
 
             addIn.Deactivate();
             Assert.Empty(Panels(application.UserInterfaceManager));
+
+            // A later session is not the first load; the panels that Deactivate deleted come back.
+            var laterSession = new Application(27);
+            new StandardAddInServer().Activate(new ApplicationAddInSite(laterSession), false);
+            Assert.Equal(2, Panels(laterSession.UserInterfaceManager).Length);
         }
 
         [Fact]
@@ -82,10 +87,11 @@ namespace RadeonProRender.Tests
         }
 
         [Fact]
-        public void ExportOfADrawingFindsNoAssembly()
+        public void ExportWithNoDocumentOrOfADrawingFindsNoAssembly()
         {
             var application = new Application(27);
             AddIn.Activate(application);
+            Assert.False(new UsdConverterAction().ButtonAction(application, null));
             var drawing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".idw");
             File.WriteAllText(drawing, "<drawing />");
             application.Documents.Open(drawing);

@@ -56,13 +56,12 @@ namespace RadeonProRender.Utilities
       Inventor.Application inventorApplication )
     {
       AssemblyDocument assemblyDocument = null;
-      // ActiveDocument is null when no document is open; its DocumentType is read inside the try
-      // block.
+      // ActiveDocument is null when no document is open, which matches no case and gives null.
       _Document document = inventorApplication.ActiveDocument;
 
       try
       {
-        switch( document.DocumentType )
+        switch( document?.DocumentType )
         {
           case DocumentTypeEnum.kAssemblyDocumentObject:
             assemblyDocument = ( AssemblyDocument )document;

@@ -50,8 +50,8 @@ namespace RadeonProRender.Utilities
     {
       try
       {
-        // Refreshing from the registry first means the registry value always wins for the viewer
-        // path.
+        // Refreshing from the registry first means the registry value, when there is one, wins
+        // for the viewer path.
         if( keyName == "UsdViewerPath" )
         {
           UpdateViewerPah();
@@ -68,13 +68,14 @@ namespace RadeonProRender.Utilities
     }
 
     /// <summary>
-    /// Copies the registry viewer path into the settings, saving only when it differs.
+    /// Copies the registry viewer path into the settings, saving only when it differs; without
+    /// the registry key the settings keep their path.
     /// </summary>
     public static void UpdateViewerPah()
     {
       var registerViewerExec = GetRegistryViewerExec();
       string storageViewerPath = _settings[ "UsdViewerPath" ] as string;
-      if( registerViewerExec != storageViewerPath )
+      if( registerViewerExec != null && registerViewerExec != storageViewerPath )
       {
         _settings[ "UsdViewerPath" ] = registerViewerExec;
         _settings.Save();
