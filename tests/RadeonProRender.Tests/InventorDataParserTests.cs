@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Inventor;
@@ -74,10 +75,17 @@ namespace RadeonProRender.Tests
         }
 
         [Fact]
-        public void HdrReaderRejectsAMissingImageAndAnUnknownExtension()
+        public void HdrReaderReadsDottedOffsetsInAnyCultureAndRejectsAMissingImageAndAnUnknownExtension()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             var xml = Path.Combine(folder, "Env.xml");
+            File.WriteAllText(xml, "<Environment Reflection=\"Env.hdr\" OriginOffsetX=\"1.5\" />");
+            File.WriteAllText(Path.Combine(folder, "Env.hdr"), "");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(1.5, InventorHdrReader.ReadHdr(folder, "Env").OffsetX); }
+            finally { CultureInfo.CurrentCulture = culture; }
+
             File.WriteAllText(xml, "<Environment Reflection=\"Env.png\" />");
 
             Assert.Throws<FileNotFoundException>(() => InventorHdrReader.ReadHdr(folder, "Env"));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UsdDataConverter.Models.InventorData;
@@ -38,11 +39,11 @@ namespace InventorDataParser.Utilities
 				}
 
 				string hdrPath = $"{environmentPath}\\{reader.GetAttribute("Reflection")}";
-				// An absent attribute converts to zero rather than failing, and parsing follows
-				// the current culture.
-				double originX = Convert.ToDouble(reader.GetAttribute("OriginOffsetX"));
-				double originY = Convert.ToDouble(reader.GetAttribute("OriginOffsetY"));
-				double originZ = Convert.ToDouble(reader.GetAttribute("OriginOffsetZ"));
+				// An absent attribute converts to zero rather than failing; offsets are written
+				// with a dot, whatever the current culture.
+				double originX = Convert.ToDouble(reader.GetAttribute("OriginOffsetX"), CultureInfo.InvariantCulture);
+				double originY = Convert.ToDouble(reader.GetAttribute("OriginOffsetY"), CultureInfo.InvariantCulture);
+				double originZ = Convert.ToDouble(reader.GetAttribute("OriginOffsetZ"), CultureInfo.InvariantCulture);
 				int width = Convert.ToInt32(reader.GetAttribute("IBLWidth"));
 				int height = Convert.ToInt32(reader.GetAttribute("IBLHeight"));
 				int depth = Convert.ToInt32(reader.GetAttribute("IBLDepth"));
