@@ -78,7 +78,7 @@ namespace pxr
         public static readonly SdfValueTypeName String = new SdfValueTypeName("string");
         public static readonly SdfValueTypeName Token = new SdfValueTypeName("token");
         public static readonly SdfValueTypeName Color3f = new SdfValueTypeName("color3f");
-        public static readonly SdfValueTypeName Vector3f = new SdfValueTypeName("vector3f");
+        public static readonly SdfValueTypeName Float3 = new SdfValueTypeName("float3");
         public static readonly SdfValueTypeName TexCoord2fArray = new SdfValueTypeName("texCoord2f[]");
     }
 

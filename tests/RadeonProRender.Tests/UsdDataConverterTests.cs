@@ -3,6 +3,7 @@ using System.IO;
 using InventorDataParser;
 using InventorDataParser_v27;
 using UsdDataConverter.Enums;
+using UsdDataConverter.Models.InventorData;
 using UsdDataConverter.Models.IPC;
 using UsdDataConverter.Models.UsdModels;
 using Xunit;
@@ -18,6 +19,9 @@ namespace RadeonProRender.Tests
             var parser = new AssemblyParserBuilder().SetMaterialXParser(new InventorMaterialXParser("").ExtractMaterialX).Build();
             var assembly = parser.Parse(parser.ConstructAssembliesTree(root, root.FullFileName).Root);
             var stage = USD.NET.Scene.Create().Stage;
+            // A mesh with neither material nor texture data is written unbound.
+            var body = assembly.SolidBodies[0];
+            body.MeshesData.Add(new InventorMeshData("bare", body.MeshesData[0].Geometry, null, null, null));
 
             GeometryUsdStageFiller.FillStage(stage, assembly, UsdDataFormat.USDA, new MaterialXProvider());
 
@@ -28,6 +32,7 @@ namespace RadeonProRender.Tests
             Assert.Contains("def Xform \"p_Base_1\"", usda);
             Assert.Contains("def Mesh \"mesh_0\"", usda);
             Assert.DoesNotContain("mesh_1", usda);
+            Assert.Contains("def Mesh \"mesh_bare\"", usda);
             Assert.Contains("rel material:binding = </Assembly/Parts/Materials/Steel>", usda);
             Assert.Contains("asset inputs:file = @./MaterialLibrary/Materials/Steel.mtlx@", usda);
             Assert.Contains("def PointInstancer \"Instancer\"", usda);

@@ -43,6 +43,8 @@ namespace RadeonProRender.Tests
             WaitFor(rootLayer, text => text.Contains("def Mesh \"mesh_0\""));
             WaitFor(Path.Combine(viewerFolder, "InventorViewportLights.usda"), text => text.Contains("def DistantLight"));
             var camera = WaitFor(cameraLayer, text => text.Contains("def Camera \"InventorViewportCamera\""));
+            // The view's aspect ratio of 4:3 sets the vertical aperture.
+            Assert.Contains("float verticalAperture = 15.7162495", camera);
 
             var occurrence = root.ComponentDefinition.Occurrences.First(o => o.Name == "Base:1");
             var matrix = occurrence.Transformation;

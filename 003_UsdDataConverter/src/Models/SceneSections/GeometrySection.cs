@@ -46,7 +46,7 @@ namespace UsdDataConverter.Models.SceneSections
         public void Dispose()
         {
             _usdAssemblies.Clear();
-            _assembliesTree.Clear();
+            _assembliesTree?.Clear();
         }
 
         public void ExportToDirectory(string exportDirectory)

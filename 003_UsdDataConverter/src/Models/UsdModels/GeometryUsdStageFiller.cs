@@ -145,6 +145,8 @@ namespace UsdDataConverter.Models.UsdModels
                 return;
             }
 
+            // Without texture data the mesh is left unbound.
+            if (meshData.Texture != null)
             {
                 UsdGeomScope.Define(_weakStage, materialScopePath);
                 var usdMaterial = UsdMaterialConstructor.Create(meshData.Texture,

@@ -166,7 +166,7 @@ namespace UsdDataConverter.Models.UsdModels
                     .CreateOutput(new TfToken("result"), SdfValueTypeNames.Float2));
 
                 diffuseColor.ConnectToSource(diffuseTexture.CreateOutput(new TfToken("rgb"),
-                    SdfValueTypeNames.Vector3f));
+                    SdfValueTypeNames.Float3));
             }
 
             usdMaterial.CreateSurfaceOutput().ConnectToSource(usdShader.ConnectableAPI(),
