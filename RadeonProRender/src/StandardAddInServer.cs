@@ -189,7 +189,7 @@ namespace RadeonProRender
                 .RibbonTabs[ "id_TabTools" ];
             // One internal name and client id serve every panel; they differ only by the ribbon
             // tab they are added to.
-            var addinsPanelClintId =
+            var addinsPanelClientId =
               "{Autodesk:RadeonProRender:RadeonProRenderRibbonPanel:ClientId}";
             var addinsPanelInternalName =
               "Autodesk:RadeonProRender:RadeonProRenderRibbonPanel";
@@ -206,17 +206,17 @@ namespace RadeonProRender
               m_addinsRibbonPanels.Add(
                 inventorRibbonSlotDrawing.RibbonPanels.Add(
                   Resources.PluginRibbonName, addinsPanelInternalName,
-                  addinsPanelClintId, "", false ) );
+                  addinsPanelClientId, "", false ) );
             }
 
             m_addinsRibbonPanels.Add(
               inventorRibbonSlot.RibbonPanels.Add(
                 Resources.PluginRibbonName, addinsPanelInternalName,
-                addinsPanelClintId, "", false ) );
+                addinsPanelClientId, "", false ) );
             m_addinsRibbonPanels.Add(
               inventorRibbonSlotAssembly.RibbonPanels.Add(
                 Resources.PluginRibbonName, addinsPanelInternalName,
-                addinsPanelClintId, "", false ) );
+                addinsPanelClientId, "", false ) );
 
             // Every panel gets the same three buttons in the same order, all with large icons and
             // text.
@@ -235,7 +235,7 @@ namespace RadeonProRender
         }
 
         // Update path to viewer
-        PluginSettingsKeeper.UpdateViewerPah();
+        PluginSettingsKeeper.UpdateViewerPath();
       }
       catch( Exception e )
       {

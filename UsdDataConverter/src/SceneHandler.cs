@@ -16,15 +16,15 @@ namespace UsdDataConverter
     /// </summary>
     public class SceneHandlerBuilder
     {
-        #region Fiields
+        #region Fields
 
         private readonly IConvertParameters _convertParams;
         private readonly IpcDataProviders _ipcDataProviders;
-        private readonly UsdStageManger _stageManger;
+        private readonly UsdStageManger _stageManager;
         private readonly UpdateHelperConstructor _updateHelper;
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-        #endregion Fiields
+        #endregion Fields
 
         #region constructor
 
@@ -41,7 +41,7 @@ namespace UsdDataConverter
             CheckBuildArguments(parameters, _ipcDataProviders);
 
             _updateHelper = new UpdateHelperConstructor(_ipcDataProviders.LayerProvider);
-            _stageManger = new UsdStageManger(_ipcDataProviders.LayerProvider, exportToFile: parameters.ExportToFile);
+            _stageManager = new UsdStageManger(_ipcDataProviders.LayerProvider, exportToFile: parameters.ExportToFile);
         }
 
         #endregion
@@ -94,7 +94,7 @@ namespace UsdDataConverter
             }
             else
             {
-                camera = new CameraSection(_stageManger, _updateHelper, cameraPath, parser, _convertParams.Application);
+                camera = new CameraSection(_stageManager, _updateHelper, cameraPath, parser, _convertParams.Application);
             }
 
             return camera;
@@ -103,7 +103,7 @@ namespace UsdDataConverter
         GeometrySection BuildGeometrySection(IAssembliesParser parser)
         {
             var geometryParameters = new GeometryStageParameters(_convertParams, _ipcDataProviders);
-            return new GeometrySection(_stageManger, _updateHelper, parser, geometryParameters);
+            return new GeometrySection(_stageManager, _updateHelper, parser, geometryParameters);
         }
 
         LightsSection BuildLightSection(ILightsParser parser)
@@ -113,7 +113,7 @@ namespace UsdDataConverter
             // Lights sit under a root-level prim, unlike the camera which is nested under
             // "/Cameras".
             var lightPath = "/" + lightSectionSuffix;
-            return new LightsSection(_stageManger, _updateHelper, lightPath, parser, lightParams);
+            return new LightsSection(_stageManager, _updateHelper, lightPath, parser, lightParams);
         }
 
         #endregion
@@ -125,13 +125,13 @@ namespace UsdDataConverter
     /// </summary>
     public class SceneHandler : IDisposable
     {
-        #region Fiields
+        #region Fields
 
         private readonly CameraSection _camera;
         private readonly GeometrySection _geometry;
         private readonly LightsSection _lights;
 
-        #endregion Fiields
+        #endregion Fields
 
         internal SceneHandler(GeometrySection geometry, LightsSection lights, CameraSection camera)
         {

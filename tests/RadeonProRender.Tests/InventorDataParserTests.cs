@@ -52,10 +52,10 @@ namespace RadeonProRender.Tests
             var staticLights = parser.Parse(new LightsParseParams(null, root.ActiveLightingStyle, false, false, false, true));
 
             var light = Assert.Single(cameraLights.DistantLights);
-            Assert.Equal(DistatnLightType.CameraLight, light.Type);
+            Assert.Equal(DistantLightType.CameraLight, light.Type);
             Assert.Equal(45f, light.Angle);
             Assert.Equal(1f, light.Intensity);
-            Assert.Equal(DistatnLightType.StaticLight, Assert.Single(staticLights.DistantLights).Type);
+            Assert.Equal(DistantLightType.StaticLight, Assert.Single(staticLights.DistantLights).Type);
             Assert.Null(cameraLights.EnvironmentLight);
         }
 

@@ -127,11 +127,9 @@ namespace InventorDataParser.Models
 
             for (int i = 0; i < uvCoords.Length / 2; i++)
             {
-                Point2d asd = new Point2d(
+                points2d.Add(new Point2d(
                     matrixData[0] * uvCoords[2*i]   + matrixData[1] * uvCoords[2*i+1] + matrixData[12],
-                    matrixData[4] * uvCoords[2 * i] + matrixData[5] * uvCoords[2 * i + 1] + matrixData[13]);
-
-                points2d.Add(asd);
+                    matrixData[4] * uvCoords[2 * i] + matrixData[5] * uvCoords[2 * i + 1] + matrixData[13]));
             }
 
             var textureFileName = renderItem.TextureFilename;
@@ -154,17 +152,17 @@ namespace InventorDataParser.Models
             {
                 if (component.DefinitionDocumentType == DocumentTypeEnum.kAssemblyDocumentObject)
                 {
-                    double[] matrixtData = new double[16];
-                    component.Transformation.GetMatrixData(ref matrixtData);
+                    double[] matrixData = new double[16];
+                    component.Transformation.GetMatrixData(ref matrixData);
 
-                    dynamic prottypeId = InventorAssemblyIdentifier.Create(component.Definition.Document);
-                    dynamic prototypeRelativeUsdPath = _pathFinder.AssemblyRelativePath(assemblyHeader.Identifier, prottypeId);
+                    var prototypeId = InventorAssemblyIdentifier.Create(component.Definition.Document);
+                    var prototypeRelativeUsdPath = _pathFinder.AssemblyRelativePath(assemblyHeader.Identifier, prototypeId);
                     var prototype = new InventorPrototype(
                         NameUtilites.GetClearNameToUsd(component.Name),
                         ((AssemblyDocument)component.Definition.Document).FullFileName,
                         ((AssemblyDocument)component.Definition.Document).InternalName,
                         prototypeRelativeUsdPath,
-                        matrixtData);
+                        matrixData);
                     // Add throws if two occurrence names become the same after cleaning.
                     prototypes.Add(NameUtilites.GetClearNameToUsd(component.Name), prototype);
                 }

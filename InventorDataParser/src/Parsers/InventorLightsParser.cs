@@ -47,7 +47,7 @@ namespace InventorDataParser.Parsers
 					// A failing or unsupported light is logged and skipped; the other lights still
 					// load.
 					try {
-						DistatnLightType lightType = InventorUtilities.ConvertFromInventorLight(light.LightType);
+						DistantLightType lightType = InventorUtilities.ConvertFromInventorLight(light.LightType);
 						if (InventorUtilities.IsLightUsed(lightType, parameters) && light.On) {
 							DistantLight distantLight = ExtractDistantLight(light, lightType, lightingStyle.Ambience, lightingStyle.Brightness);
 							distantLights.Add(distantLight);
@@ -68,7 +68,7 @@ namespace InventorDataParser.Parsers
 			return lights;
 		}
 
-		private static DistantLight ExtractDistantLight(Light light, DistatnLightType type, 
+		private static DistantLight ExtractDistantLight(Light light, DistantLightType type, 
 			double ambience, double brightness)
 		{
 			// Colour channels of 0 to 255 map to 0 to 1, so 128 becomes about 0.502.

@@ -63,37 +63,37 @@ namespace InventorDataParser.Utilities
 		}
 		
 		/// <summary>
-		/// Check <see cref="DistatnLightType"/> relevance with out of <see cref="LightsParseParams"/>
+		/// Check <see cref="DistantLightType"/> relevance with out of <see cref="LightsParseParams"/>
 		/// </summary>
 		/// <param name="lightType">Suggested light type</param>
 		/// <param name="parameters">Instance of <see cref="LightsParseParams"/></param>
 		/// <returns>Result of check</returns>
-		/// <exception cref="ArgumentOutOfRangeException">Thrown when unsupported <see cref="DistatnLightType"/> has been suggested</exception>
-		public static bool IsLightUsed(DistatnLightType lightType, LightsParseParams parameters)
+		/// <exception cref="ArgumentOutOfRangeException">Thrown when unsupported <see cref="DistantLightType"/> has been suggested</exception>
+		public static bool IsLightUsed(DistantLightType lightType, LightsParseParams parameters)
 		{
 			return lightType switch
 			{
-				DistatnLightType.StaticLight => parameters.UseStaticLights,
-				DistatnLightType.CameraLight => parameters.UseCameraLights,
+				DistantLightType.StaticLight => parameters.UseStaticLights,
+				DistantLightType.CameraLight => parameters.UseCameraLights,
 				_ => throw new ArgumentOutOfRangeException("Unsupported lighting type")
 			};
 		}
 
 		/// <summary>
-		/// Convert Inventor's <see cref="LightTypeEnum"/> to usd's <see cref="DistatnLightType"/>
+		/// Convert Inventor's <see cref="LightTypeEnum"/> to usd's <see cref="DistantLightType"/>
 		/// </summary>
 		/// <param name="inventorLight">Instance of Inventor's <see cref="LightTypeEnum"/></param>
-		/// <returns>Converted <see cref="DistatnLightType"/></returns>
+		/// <returns>Converted <see cref="DistantLightType"/></returns>
 		/// <exception cref="ArgumentOutOfRangeException">Thrown when unsupported <see cref="LightTypeEnum"/> given</exception>
-		public static DistatnLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
+		public static DistantLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
 		{
 			// View-space and model-space lights both become camera lights; only ground-plane
 			// lights count as static.
 			return inventorLight switch
 			{
-				LightTypeEnum.kViewSpaceLight => DistatnLightType.CameraLight,
-				LightTypeEnum.kModelSpaceLight => DistatnLightType.CameraLight,
-				LightTypeEnum.kGroundPlaneSpaceLight => DistatnLightType.StaticLight,
+				LightTypeEnum.kViewSpaceLight => DistantLightType.CameraLight,
+				LightTypeEnum.kModelSpaceLight => DistantLightType.CameraLight,
+				LightTypeEnum.kGroundPlaneSpaceLight => DistantLightType.StaticLight,
 				_ => throw new ArgumentOutOfRangeException("Unsapported Inventor light")
 			};
 		}

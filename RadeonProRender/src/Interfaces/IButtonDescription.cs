@@ -14,6 +14,6 @@ namespace RadeonProRender.Interfaces
         /// every theme.
         /// </summary>
         Image GetLargeImage(ActiveTheme theme);
-        Image GetStandartImage(ActiveTheme theme);
+        Image GetStandardImage(ActiveTheme theme);
     }
 }

@@ -32,6 +32,6 @@ namespace RadeonProRender.Models
 
     public Image GetLargeImage( ActiveTheme theme ) => theme == ActiveTheme.Dark ? _dark32 : _light32;
 
-    public Image GetStandartImage( ActiveTheme theme ) => theme == ActiveTheme.Dark ? _dark16 : _light16;
+    public Image GetStandardImage( ActiveTheme theme ) => theme == ActiveTheme.Dark ? _dark16 : _light16;
   }
 }

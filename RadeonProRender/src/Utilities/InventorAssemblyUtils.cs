@@ -149,7 +149,7 @@ namespace RadeonProRender.Utilities
     /// </summary>
     private static AssemblyDocument WrapPartDocument(
       Inventor.Application inventorApplication,
-      ComponentDefinition componentDefenition )
+      ComponentDefinition componentDefinition )
     {
       Inventor.AssemblyDocument assemblyDocument = null;
 
@@ -160,7 +160,7 @@ namespace RadeonProRender.Utilities
           ( Inventor.AssemblyDocument )inventorApplication.Documents.Add(
             DocumentTypeEnum.kAssemblyDocumentObject, "", true );
         assemblyDocument.ComponentDefinition.Occurrences
-          .AddByComponentDefinition( componentDefenition,
+          .AddByComponentDefinition( componentDefinition,
             inventorApplication
               .TransientGeometry.CreateMatrix() );
       }
@@ -179,7 +179,7 @@ namespace RadeonProRender.Utilities
       ButtonDisplayEnum buttonDisplayType,
       Inventor.Application inventorApplication )
     {
-      ButtonDefinition buttonDefenition = null;
+      ButtonDefinition buttonDefinition = null;
 
       try
       {
@@ -191,13 +191,13 @@ namespace RadeonProRender.Utilities
         IPictureDisp largeIconPicture =
           ImageConverter.Convert( buttonDescription.GetLargeImage(
             inventorTheme ) );
-        IPictureDisp standartIconPicture =
-          ImageConverter.Convert( buttonDescription.GetStandartImage(
+        IPictureDisp standardIconPicture =
+          ImageConverter.Convert( buttonDescription.GetStandardImage(
             inventorTheme ) );
 
         // Creation fails if the internal name is already registered; the error is logged and null
         // is returned.
-        buttonDefenition =
+        buttonDefinition =
           inventorApplication.CommandManager.ControlDefinitions
             .AddButtonDefinition(
               buttonDescription.Name,
@@ -207,7 +207,7 @@ namespace RadeonProRender.Utilities
               buttonDescription.Description,
               buttonDescription
                 .ToolTip,
-              standartIconPicture,
+              standardIconPicture,
               largeIconPicture,
               buttonDisplayType );
       }
@@ -218,7 +218,7 @@ namespace RadeonProRender.Utilities
         MessageBox.Show( exception.ToString() );
       }
 
-      return buttonDefenition;
+      return buttonDefinition;
     }
 
     /// <summary>

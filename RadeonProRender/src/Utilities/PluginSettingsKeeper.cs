@@ -54,7 +54,7 @@ namespace RadeonProRender.Utilities
         // for the viewer path.
         if( keyName == "UsdViewerPath" )
         {
-          UpdateViewerPah();
+          UpdateViewerPath();
         }
 
         // A missing key or wrong type ends in the catch and returns defaultValue.
@@ -71,7 +71,7 @@ namespace RadeonProRender.Utilities
     /// Copies the registry viewer path into the settings, saving only when it differs; without
     /// the registry key the settings keep their path.
     /// </summary>
-    public static void UpdateViewerPah()
+    public static void UpdateViewerPath()
     {
       var registerViewerExec = GetRegistryViewerExec();
       string storageViewerPath = _settings[ "UsdViewerPath" ] as string;

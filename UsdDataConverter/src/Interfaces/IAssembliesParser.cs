@@ -9,7 +9,7 @@ namespace UsdDataConverter.Interfaces
         /// Builds the tree of assemblies reachable from the given document before any of them is
         /// parsed.
         /// </summary>
-        IInventorAssembliesTree ConstructAssembliesTree(AssemblyDocument assemblyDocument, string rootFileNam);
+        IInventorAssembliesTree ConstructAssembliesTree(AssemblyDocument assemblyDocument, string rootFileName);
 
         /// <summary>
         /// Parses one assembly node taken from the tree into its full data.

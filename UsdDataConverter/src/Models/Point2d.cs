@@ -10,10 +10,10 @@ namespace UsdDataConverter.Models
     {
         #region constructor
 
-        public Point2d(double ax, double ay)
+        public Point2d(double x, double y)
         {
-            X = ax;
-            Y = ay;
+            X = x;
+            Y = y;
         }
 
         #endregion

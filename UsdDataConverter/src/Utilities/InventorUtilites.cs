@@ -12,31 +12,31 @@ namespace UsdDataConverter.Utilities
             var target = camera.Target;
             // The copy of the up vector only supplies a Vector object; all three components are
             // overwritten with target minus eye.
-            var updVec = camera.UpVector.AsVector().Copy();
+            var directionVec = camera.UpVector.AsVector().Copy();
 
-            updVec.X = target.X - eye.X;
-            updVec.Y = target.Y - eye.Y;
-            updVec.Z = target.Z - eye.Z;
+            directionVec.X = target.X - eye.X;
+            directionVec.Y = target.Y - eye.Y;
+            directionVec.Z = target.Z - eye.Z;
 
             // Result is a unit vector pointing from the eye to the target, e.g. eye (0,0,10),
             // target (0,0,0) gives (0,0,-1).
-            updVec.Normalize();
-            return updVec;
+            directionVec.Normalize();
+            return directionVec;
         }
 
         /// <summary>
         /// View-space and model-space lights both map to CameraLight; any other light type
         /// throws.
         /// </summary>
-        public static DistatnLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
+        public static DistantLightType ConvertFromInventorLight(LightTypeEnum inventorLight)
         {
             switch (inventorLight)
             {
                 case LightTypeEnum.kViewSpaceLight:
                 case LightTypeEnum.kModelSpaceLight:
-                    return DistatnLightType.CameraLight;
+                    return DistantLightType.CameraLight;
                 case LightTypeEnum.kGroundPlaneSpaceLight:
-                    return DistatnLightType.StaticLight;
+                    return DistantLightType.StaticLight;
                 default:
                     throw new ArgumentOutOfRangeException("Unsapported Inventor light");
             }

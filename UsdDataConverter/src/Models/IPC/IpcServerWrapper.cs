@@ -25,7 +25,7 @@ namespace UsdDataConverter.Models.IPC
         private class Listener : RprIpcServer.Listener
         {
             public override bool ProcessCommand(string command, SWIGTYPE_p_unsigned_char payload,
-                uint pyaloadSize)
+                uint payloadSize)
             {
                 return false;
             }

@@ -10,7 +10,7 @@ namespace UsdDataConverter.Models.InventorData
     /// </summary>
     public class DistantLight
     {
-        public DistantLight(DistatnLightType type, Point3d originAxis, Point3d direction, float angle, float intensity, float colorRed, float colorGreen, float colorBlue)
+        public DistantLight(DistantLightType type, Point3d originAxis, Point3d direction, float angle, float intensity, float colorRed, float colorGreen, float colorBlue)
         {
             Type = type;
             OriginAxis = originAxis;
@@ -26,7 +26,7 @@ namespace UsdDataConverter.Models.InventorData
         /// Compare against an Inventor light type with AreSame rather than directly, since the two
         /// enums differ.
         /// </summary>
-        public DistatnLightType Type { get; }
+        public DistantLightType Type { get; }
         public Point3d OriginAxis { get; }
         public Point3d Direction { get; }
         public float Angle { get; }

@@ -18,9 +18,9 @@ namespace UsdDataConverter.Models.SceneSections
         private readonly Application _inventor;
         private readonly ICameraParser _dataParser;
 
-        public CameraSection(UsdStageManger stageManager, UpdateHelperConstructor updaterConstructor, string sectioinPath, ICameraParser dataParser, Application inventor)
+        public CameraSection(UsdStageManger stageManager, UpdateHelperConstructor updaterConstructor, string sectionPath, ICameraParser dataParser, Application inventor)
         {
-            SectionPath = sectioinPath;
+            SectionPath = sectionPath;
             _dataParser = dataParser;
             _inventor = inventor;
             // The stage is only requested on first use of Stage, so building the section does not

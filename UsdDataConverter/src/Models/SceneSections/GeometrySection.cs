@@ -20,7 +20,7 @@ namespace UsdDataConverter.Models.SceneSections
     {
         private readonly IAssembliesParser _dataParser;
         private readonly GeometryStageParameters _stageParameters;
-        private readonly UsdStageManger _stagManager;
+        private readonly UsdStageManger _stageManager;
         private readonly UpdateHelperConstructor _updateHelperConstructor;
         private readonly Dictionary<InventorAssemblyIdentifier, UsdAssemblyWrapper> _usdAssemblies;
         private readonly IpcDataProviders _dataProviders;
@@ -30,7 +30,7 @@ namespace UsdDataConverter.Models.SceneSections
         public GeometrySection(UsdStageManger stageManager, UpdateHelperConstructor helperConstructor, IAssembliesParser dataParser,
             GeometryStageParameters stageParameters)
         {
-            _stagManager = stageManager;
+            _stageManager = stageManager;
             _updateHelperConstructor = helperConstructor;
             _dataParser = dataParser;
             _stageParameters = stageParameters;
@@ -91,7 +91,7 @@ namespace UsdDataConverter.Models.SceneSections
                 foreach (var header in _assembliesTree.GetSortedNodesByDepth())
                 {
                     var assembly = _dataParser.Parse(header);
-                    var stage = _stagManager.GetStage(header.LayerName, header.IsRoot);
+                    var stage = _stageManager.GetStage(header.LayerName, header.IsRoot);
                     GeometryUsdStageFiller.FillStage(stage, assembly, _stageParameters.UsdFormat, _dataProviders.MaterialXProvider);
                     var wrapper = new UsdAssemblyWrapper
                     {

@@ -54,7 +54,7 @@ namespace UsdDataConverter.Models.SceneSections
 
             try
             {
-                AddEnviromentLight(weakStage, lights.EnvironmentLight);
+                AddEnvironmentLight(weakStage, lights.EnvironmentLight);
                 AddDistantLight(weakStage, lights.DistantLights);
             }
             catch (Exception e)
@@ -64,12 +64,12 @@ namespace UsdDataConverter.Models.SceneSections
             }
         }
 
-        private void AddDistantLight(UsdStageWeakPtr weakStage, IList<DistantLight> lightingStyle)
+        private void AddDistantLight(UsdStageWeakPtr weakStage, IList<DistantLight> distantLights)
         {
             // One counter runs across all types, so two lights of different types are named
             // "<TypeA>_1" and "<TypeB>_2".
             var lightCount = 0;
-            foreach (var light in lightingStyle)
+            foreach (var light in distantLights)
             {
                 var usdLightName = $"{(light.Type).GetName()}_{++lightCount}";
                 var sdfLightPath = new SdfPath(SectionPath + "/" + UsdUtilites.GetUsdPrimName(UsdPrimType.Light, usdLightName));
@@ -94,7 +94,7 @@ namespace UsdDataConverter.Models.SceneSections
             }
         }
 
-        private void AddEnviromentLight(UsdStageWeakPtr weakStage, EnvironmentLight light)
+        private void AddEnvironmentLight(UsdStageWeakPtr weakStage, EnvironmentLight light)
         {
 
             // Without an environment light, no dome prim is written.

@@ -229,7 +229,7 @@ namespace UsdDataConverter.Models.UsdModels
                 // this order.
                 var quat = matrix.ExtractRotation().GetQuat();
                 var imaginary = quat.GetImaginary();
-                usdPrototypes[protoName].Orientions.Add(new[]
+                usdPrototypes[protoName].Orientations.Add(new[]
                 {
                     (float) quat.GetReal(),
                     (float) imaginary[0],
@@ -260,29 +260,29 @@ namespace UsdDataConverter.Models.UsdModels
 
             var protoIndices = new VtIntArray();
             var positions = new VtVec3fArray();
-            var ori = new VtQuathArray();
+            var orientations = new VtQuathArray();
             var index = 0;
             foreach (var pair in usdPrototypes)
             {
                 var protoName = pair.Key;
-                var prototyp = pair.Value;
+                var prototype = pair.Value;
                 var primPath = new SdfPath($"{prototypesScopePath}/{protoName}");
 
                 usdInstancer.GetPrototypesRel().AddTarget(primPath);
 
-                for (var i = 0; i < prototyp.Positions.Count; i++)
+                for (var i = 0; i < prototype.Positions.Count; i++)
                 {
                     protoIndices.push_back(index);
-                    positions.push_back(prototyp.Positions[i]);
+                    positions.push_back(prototype.Positions[i]);
 
                     // USD's GfQuath layout is imaginary x, y, z followed by real, so the stored
                     // real part [0] moves to the end.
                     var quatHalf = new[]
                     {
-                        new Half(prototyp.Orientions[i][1]),
-                        new Half(prototyp.Orientions[i][2]),
-                        new Half(prototyp.Orientions[i][3]),
-                        new Half(prototyp.Orientions[i][0])
+                        new Half(prototype.Orientations[i][1]),
+                        new Half(prototype.Orientations[i][2]),
+                        new Half(prototype.Orientations[i][3]),
+                        new Half(prototype.Orientations[i][0])
                     };
 
                     // The array is pinned so the native copy reads a stable address. It is freed
@@ -291,20 +291,20 @@ namespace UsdDataConverter.Models.UsdModels
                     var arr = new VtQuathArray(1);
                     arr.CopyFromArray(pinnedArray.AddrOfPinnedObject());
                     pinnedArray.Free();
-                    ori.push_back(arr[0]);
+                    orientations.push_back(arr[0]);
                 }
 
                 var usdPrototypePrim = _stage.OverridePrim(primPath);
                 var usdReferences = usdPrototypePrim.GetReferences();
                 // The prototype prim references the referenced file's "/Assembly" prim, which is
                 // that file's root written by FillStage.
-                usdReferences.AddReference(prototyp.FilePath, new SdfPath(subassemblyPath));
+                usdReferences.AddReference(prototype.FilePath, new SdfPath(subassemblyPath));
                 index++;
             }
 
             usdInstancer.CreateProtoIndicesAttr(new VtValue(protoIndices));
             usdInstancer.CreatePositionsAttr(new VtValue(positions));
-            usdInstancer.CreateOrientationsAttr(new VtValue(ori));
+            usdInstancer.CreateOrientationsAttr(new VtValue(orientations));
         }
 
         private class UsdPrototype
@@ -312,12 +312,12 @@ namespace UsdDataConverter.Models.UsdModels
             public UsdPrototype(string filePath)
             {
                 FilePath = filePath;
-                Orientions = new List<float[]>();
+                Orientations = new List<float[]>();
                 Positions = new List<GfVec3f>();
             }
 
             public string FilePath { get; }
-            public List<float[]> Orientions { get; }
+            public List<float[]> Orientations { get; }
             public List<GfVec3f> Positions { get; }
         }
     }
