@@ -26,14 +26,12 @@ namespace InventorDataParser_v27 {
     private InventorMaterialXRaw ExtractMaterialXData(OGSRenderItem renderItem) {
       InventorMaterialXRaw materialXRaw = null;
       try {
-        var surfaceShader = string.Empty;
-        var materialXString = string.Empty;
         // The second out value is named itemName on the interface but is stored here as the
         // surface shader.
         renderItem.GetMaterialString(
                 OGSMaterialStringTypeEnum.kMaterialXStringType,
-                out materialXString,
-                out surfaceShader);
+                out var materialXString,
+                out var surfaceShader);
         materialXString = _materialXHelper.AddIncludesWithAdskMatLib(materialXString);
         materialXRaw = new InventorMaterialXRaw(surfaceShader, materialXString);
       } catch (Exception e) {

@@ -63,11 +63,7 @@ namespace InventorDataParser.Models
 
         private InventorMeshGeometry ExtractMeshGeometry(OGSRenderItem renderItem)
         {
-            int[] ifs = new int[0];
-            double[] normals = new double[0];
-            double[] vertices = new double[0];
-            double[] uvCoords = new double[0];
-            renderItem.GetVerticesData(out var countVertices, out vertices, out normals, out ifs, out uvCoords);
+            renderItem.GetVerticesData(out var countVertices, out var vertices, out var normals, out var ifs, out var uvCoords);
 
             // Fewer than three indices or normal components cannot form a triangle; the caller
             // catches this and skips the render item.
@@ -97,11 +93,7 @@ namespace InventorDataParser.Models
 
         private InventorMeshTexture ExtractMeshTexture(OGSRenderItem renderItem)
         {
-            double[] normals = new double[0];
-            double[] vertices = new double[0];
-            int[] ifs = new int[0];
-            double[] uvCoords = new double[0];
-            renderItem.GetVerticesData(out var countVertices, out vertices, out normals, out ifs, out uvCoords);
+            renderItem.GetVerticesData(out var countVertices, out var vertices, out var normals, out var ifs, out var uvCoords);
 
             // Only elements 0, 1, 4, 5, 12 and 13 are used below: a 2D scale/rotation plus
             // translation applied to each UV pair.
@@ -267,8 +259,7 @@ namespace InventorDataParser.Models
 
             foreach (RenderStyle rs in renderStyles)
             {
-                byte r = 0, g = 0, b = 0;
-                rs.GetDiffuseColor(out r, out g, out b);
+                rs.GetDiffuseColor(out byte r, out byte g, out byte b);
                 float nr = r / 255.0f,
                       ng = g / 255.0f,
                       nb = b / 255.0f;

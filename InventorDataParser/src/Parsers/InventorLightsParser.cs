@@ -62,7 +62,7 @@ namespace InventorDataParser.Parsers
 			}
 			catch (Exception ex) {
 				Logger.Error(ex);
-				throw (new Exception($"Problem with Inventor lights", ex));
+				throw new Exception("Problem with Inventor lights", ex);
 			}
 
 			return lights;

@@ -71,8 +71,7 @@ namespace RadeonProRender.Utilities
             // assembly.
             assemblyDocument = WrapPartDocument(
               inventorApplication,
-              ( ( PartDocument )document ).ComponentDefinition as
-                ComponentDefinition );
+              ( ( PartDocument )document ).ComponentDefinition );
             // Redraws the view after the new assembly document has been created.
             inventorApplication.ActiveView.Update();
             break;

@@ -30,8 +30,7 @@ namespace UsdDataConverter.Models
 
         public override bool Equals(object obj)
         {
-            Point3d anotherPoint;
-            if ((anotherPoint = obj as Point3d) != null && X == anotherPoint.X && Y == anotherPoint.Y && Z == anotherPoint.Z) { return true; }
+            if (obj is Point3d anotherPoint && X == anotherPoint.X && Y == anotherPoint.Y && Z == anotherPoint.Z) { return true; }
             return false;
         }
 

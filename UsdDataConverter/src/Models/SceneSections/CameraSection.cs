@@ -102,7 +102,7 @@ namespace UsdDataConverter.Models.SceneSections
             UsdTimeCode timeCode = new UsdTimeCode(0);
             var cameraData = usdCamera.GetCamera(timeCode);
             // FieldOfView is applied as the horizontal angle whatever the aspect ratio.
-            cameraData.SetPerspectiveFromAspectRatioAndFieldOfView(invCamera.AspectRatio, (float)invCamera.FieldOfView, GfCamera.FOVDirection.FOVHorizontal);
+            cameraData.SetPerspectiveFromAspectRatioAndFieldOfView(invCamera.AspectRatio, invCamera.FieldOfView, GfCamera.FOVDirection.FOVHorizontal);
             usdCamera.SetFromCamera(cameraData, timeCode);
         }
 

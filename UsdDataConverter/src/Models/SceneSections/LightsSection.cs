@@ -71,7 +71,7 @@ namespace UsdDataConverter.Models.SceneSections
             var lightCount = 0;
             foreach (var light in distantLights)
             {
-                var usdLightName = $"{(light.Type).GetName()}_{++lightCount}";
+                var usdLightName = $"{light.Type.GetName()}_{++lightCount}";
                 var sdfLightPath = new SdfPath(SectionPath + "/" + UsdUtilites.GetUsdPrimName(UsdPrimType.Light, usdLightName));
                 var usdDistantLight = UsdLuxDistantLight.Define(weakStage, sdfLightPath);
 
@@ -84,7 +84,7 @@ namespace UsdDataConverter.Models.SceneSections
 
                 var lightColor = new GfVec3f(light.ColorRed, light.ColorGreen, light.ColorBlue);
                 // Rotates OriginAxis onto Direction, starting from identity.
-                var transformationMatrix = (new GfMatrix4d()).SetIdentity()
+                var transformationMatrix = new GfMatrix4d().SetIdentity()
                     .SetRotate(new GfRotation(
                         new GfVec3d(light.OriginAxis.X, light.OriginAxis.Y, light.OriginAxis.Z),
                         new GfVec3d(light.Direction.X, light.Direction.Y, light.Direction.Z)));
@@ -118,9 +118,6 @@ namespace UsdDataConverter.Models.SceneSections
                 new GfMatrix4d().SetRotate(new GfRotation(GfVec3d.ZAxis(), light.ImageBasedLightingRotation));
             rawUsdEnvLight.AddTransformOp().Set(transformationMatrix);
             rawUsdEnvLight.CreateExposureAttr(new VtValue(light.Exposure));
-            var shadowDensity = light.ShadowDensity;
-            var shadowSoftness = light.ShadowSoftness;
-            var ambientShadowIntensity = light.AmbientShadowIntensity;
         }
 
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

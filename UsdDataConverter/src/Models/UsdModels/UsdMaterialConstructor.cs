@@ -63,16 +63,16 @@ namespace UsdDataConverter.Models.UsdModels
             renderStyle.GetDiffuseColor(out var r, out var g, out var b);
             parameters.DiffuseColor = new[]
             {
-                (float) r / 255f,
-                (float) g / 255f,
-                (float) b / 255f
+                r / 255f,
+                g / 255f,
+                b / 255f
             };
             renderStyle.GetSpecularColor(out r, out g, out b);
             parameters.SpecularColor = new[]
             {
-                (float) r / 255f,
-                (float) g / 255f,
-                (float) b / 255f
+                r / 255f,
+                g / 255f,
+                b / 255f
             };
             parameters.Roughness = 1.0f - (float) renderStyle.Reflectivity / 100f;
             parameters.TextureFileName = renderStyle.TextureFilename;
