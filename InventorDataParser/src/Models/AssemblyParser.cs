@@ -67,7 +67,7 @@ namespace InventorDataParser.Models
 
             // Fewer than three indices or normal components cannot form a triangle; the caller
             // catches this and skips the render item.
-            if (ifs.Length < 3 || normals.Length < 3)
+            if (ifs.Length < VERTICES_PER_FACE || normals.Length < VERTICES_PER_FACE)
             {
                 throw new ArgumentException("Detected unusual surface");
             }

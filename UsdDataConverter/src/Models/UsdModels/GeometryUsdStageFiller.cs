@@ -46,8 +46,8 @@ namespace UsdDataConverter.Models.UsdModels
         {
             var filler = new GeometryUsdStageFiller(stage, assembly, usdFormat);
             filler.AddDefaultPrim();
-            filler.FillSolidBodiesData("/Assembly", materialXProvider);
-            filler.FillPrototypesData("/Assembly");
+            filler.FillSolidBodiesData(Constants.DEFAULT_PRIM, materialXProvider);
+            filler.FillPrototypesData(Constants.DEFAULT_PRIM);
         }
 
         private void AddDefaultPrim()
@@ -58,8 +58,8 @@ namespace UsdDataConverter.Models.UsdModels
             if (_weakStage.HasDefaultPrim())
                 return;
 
-            UsdGeomScope.Define(_weakStage, new SdfPath("/Assembly"));
-            _stage.SetDefaultPrim(_weakStage.GetPrimAtPath(new SdfPath("/Assembly")));
+            UsdGeomScope.Define(_weakStage, new SdfPath(Constants.DEFAULT_PRIM));
+            _stage.SetDefaultPrim(_weakStage.GetPrimAtPath(new SdfPath(Constants.DEFAULT_PRIM)));
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace UsdDataConverter.Models.UsdModels
         private void AddMeshMaterialData(InventorMeshData meshData, UsdGeomMesh usdMesh, string assemblyPath,
             MaterialXProvider materialXProvider)
         {
-            var materialScopePath = new SdfPath($"{assemblyPath}/Materials");
+            var materialScopePath = new SdfPath($"{assemblyPath}/{Constants.MATERIALS_PRIM}");
 
             if (meshData.MaterialX != null)
             {
@@ -166,7 +166,7 @@ namespace UsdDataConverter.Models.UsdModels
             foreach (var solidBodyData in _assembly.SolidBodies)
             {
                 var partName = UsdUtilites.GetUsdPrimName(UsdPrimType.Part, solidBodyData.Name);
-                var solidBodyScopePath = new SdfPath($"{assemblyScopePath}/Parts");
+                var solidBodyScopePath = new SdfPath($"{assemblyScopePath}/{Constants.PARTS_PRIM}");
                 var linkPath = new SdfPath($"{solidBodyScopePath}/{partName}");
 
                 UsdGeomScope.Define(_weakStage, solidBodyScopePath);
@@ -252,8 +252,8 @@ namespace UsdDataConverter.Models.UsdModels
             if (!usdPrototypes.Any())
                 return;
 
-            var instancePath = new SdfPath($"{subassemblyPath}/Instancer");
-            var prototypesScopePath = new SdfPath($"{subassemblyPath}/Instancer/Prototypes");
+            var instancePath = new SdfPath($"{subassemblyPath}/{Constants.POINT_INSTANCER_PRIM}");
+            var prototypesScopePath = new SdfPath($"{subassemblyPath}/{Constants.POINT_INSTANCER_PRIM}/{Constants.PROTOTYPES_PRIM}");
 
             var usdInstancer = UsdGeomPointInstancer.Define(_weakStage, instancePath);
             UsdGeomScope.Define(_weakStage, prototypesScopePath);
